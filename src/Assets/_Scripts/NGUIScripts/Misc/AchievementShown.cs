@@ -1,0 +1,7 @@
+public class AchievementShown : UnityEngine.MonoBehaviour
+{
+  public void AchievementDisplayed()
+  {
+    GameServiceManager.Instance.BannerShown();
+  }
+}
