@@ -146,7 +146,7 @@ public class UIManager : MonoBehaviour
     }
   }
 
-  public void PopIn(string popupID, bool queue)
+  public void PopIn(string popupID, bool queue = false)
   {
     if (popupID == activePopup.popupID)
     {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.Analytics;
 using DarkTonic.MasterAudio;
-using Prime31;
-using ES2Types;
 using System;
 
 /**

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Jigsaw;
 
 public class Shop_Hats : MonoBehaviour 
 {

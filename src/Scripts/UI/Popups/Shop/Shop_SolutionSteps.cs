@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using System.Collections.Generic;
-using Jigsaw;
 
 public class Shop_SolutionSteps : MonoBehaviour 
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using System;
 using System.Collections.Generic;
-using Jigsaw;
 
 public class Shop_Unlocks : MonoBehaviour {
 	

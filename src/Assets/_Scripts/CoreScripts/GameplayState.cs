@@ -1,0 +1,8 @@
+public enum GameplayState
+{
+  start,
+  gameOver,
+  restart,
+  restartComplete,
+  died
+}

@@ -1,0 +1,10 @@
+public enum UIState
+{
+  RefreshWorldSelect,
+  RefreshSolutionInventory,
+  RefreshSolutionButton,
+  BoughtCustomizationItem,
+  BoughtPremium,
+  UnlockedAllWorlds,
+  ActiveProduct
+}
