@@ -34,6 +34,10 @@ public abstract class GameTest : IDisposable
   {
     Host.Reset();
     scene = GameScene.Build();
+    // The seasons of the example's scene are not on, whatever today is.
+    DateTime yesterday = DateTime.Now.AddDays(-1);
+    SeasonManager.Instance.seasons[0].startMonth = SeasonManager.Instance.seasons[0].endMonth = yesterday.Month;
+    SeasonManager.Instance.seasons[0].startDay = SeasonManager.Instance.seasons[0].endDay = yesterday.Day;
     Host.Frames(1);
     return Game;
   }
