@@ -1,7 +1,8 @@
 // Unibill stand-in (billing that can't be had here; nobody pays): the inventory comes from the TextAsset
 // "unibillInventory.json". A purchase is answered a second later as failed (CANNOT_REPURCHASE_NON_CONSUMABLE for a
 // non-consumable the store has recorded), a restore as done with what the store has recorded. Only a test's own
-// call of RecordPurchase records a purchase. The virtual currency balances are kept for real, in memory.
+// call of RecordPurchase records a purchase. The purchases and the virtual currency balances are kept for real,
+// in memory, per device (save folder), across restarts of the game.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,8 +63,7 @@ public static class Unibiller
   public static event Action<Unibill.PurchaseEvent> onPurchaseCompleteEvent;
   public static event Action<PurchasableItem> onPurchaseDeferred;
 
-  private static readonly Dictionary<string, int> purchases = new Dictionary<string, int>();
-  private static readonly Dictionary<string, decimal> balances = new Dictionary<string, decimal>();
+  private static readonly Dictionary<string, Dictionary<string, decimal>> accounts = new Dictionary<string, Dictionary<string, decimal>>();
 
   public static Biller biller { get; private set; }
 
@@ -96,7 +96,17 @@ public static class Unibiller
 
   public static PurchasableItem GetPurchasableItemById(string id) { return biller.InventoryDatabase.items.FirstOrDefault(i => i.Id == id); }
 
-  public static int GetPurchaseCount(string id) { return purchases.TryGetValue(id, out int count) ? count : 0; }
+  // Purchase counts by item id and balances by "currency:" + id, of this device.
+  private static Dictionary<string, decimal> account
+  {
+    get
+    {
+      if (!accounts.ContainsKey(Application.persistentDataPath)) accounts[Application.persistentDataPath] = new Dictionary<string, decimal>();
+      return accounts[Application.persistentDataPath];
+    }
+  }
+
+  public static int GetPurchaseCount(string id) { return account.TryGetValue(id, out decimal count) ? (int)count : 0; }
   public static int GetPurchaseCount(PurchasableItem item) { return GetPurchaseCount(item.Id); }
 
   public static void initiatePurchase(PurchasableItem item, string developerPayload)
@@ -117,19 +127,19 @@ public static class Unibiller
   public static void RecordPurchase(string id)
   {
     PurchasableItem item = GetPurchasableItemById(id);
-    purchases[id] = GetPurchaseCount(id) + 1;
+    account[id] = GetPurchaseCount(id) + 1;
     foreach (VirtualCurrency currency in biller.InventoryDatabase.currencies)
       if (currency.mappings.TryGetValue(id, out decimal amount)) CreditBalance(currency.currencyId, amount);
     onPurchaseCompleteEvent?.Invoke(new Unibill.PurchaseEvent { PurchasedItem = item, Receipt = "test receipt " + id });
   }
 
-  public static decimal GetCurrencyBalance(string currencyId) { return balances.TryGetValue(currencyId, out decimal b) ? b : 0; }
-  public static void CreditBalance(string currencyId, decimal amount) { balances[currencyId] = GetCurrencyBalance(currencyId) + amount; }
+  public static decimal GetCurrencyBalance(string currencyId) { return account.TryGetValue("currency:" + currencyId, out decimal b) ? b : 0; }
+  public static void CreditBalance(string currencyId, decimal amount) { account["currency:" + currencyId] = GetCurrencyBalance(currencyId) + amount; }
 
   public static bool DebitBalance(string currencyId, decimal amount)
   {
     if (GetCurrencyBalance(currencyId) < amount) return false;
-    balances[currencyId] = GetCurrencyBalance(currencyId) - amount;
+    account["currency:" + currencyId] = GetCurrencyBalance(currencyId) - amount;
     return true;
   }
 
@@ -140,8 +150,6 @@ public static class Unibiller
     onPurchaseFailed = null;
     onPurchaseCompleteEvent = null;
     onPurchaseDeferred = null;
-    purchases.Clear();
-    balances.Clear();
     biller = null;
   }
 }
