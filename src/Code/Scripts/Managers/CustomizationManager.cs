@@ -57,7 +57,8 @@ public class CustomizationManager : MonoBehaviour
 	
 	public bool IsItemEquipped(string itemId, CustomizationType type)
 	{
-		return GetEquippedIndex(type) >= 0 && GetCategory(type).items[GetEquippedIndex(type)].itemId == itemId;
+		int index = GetEquippedIndex(type);
+		return index >= 0 && GetCategory(type).items[index].itemId == itemId;
 	}
 	
 	public void UnlockItem(string itemId, CustomizationType type, bool notify)
