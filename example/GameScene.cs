@@ -70,7 +70,7 @@ public class GameScene
       new CustomizationManager.CustomizationCategory { type = CustomizationManager.CustomizationType.hat, items = hats }
     };
     go.AddComponent<DebugSettings>();
-    go.AddComponent<InternetReachabilityVerifier>();
+    go.AddComponent<InternetReachabilityVerifier>().status = InternetReachabilityVerifier.Status.NetVerified;
   }
 
   private static GameManager.World World(string name, int starsToUnlock, int levels, bool bonusLevel, int[] medalLevels)
@@ -248,7 +248,7 @@ public class GameScene
       var shopHat = icon.AddComponent<Shop_Hat>();
       shopHat.lockedIcon = Child(icon, "Locked");
       shopHat.equippedIcon = Child(icon, "Equipped");
-      shopHat.selectedMark = Child(icon, "Selected");
+      (shopHat.selectedMark = Child(icon, "Selected")).SetActive(false);
     }
   }
 }

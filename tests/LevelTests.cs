@@ -79,7 +79,7 @@ public class LevelTests : GameTest
     Assert.Equal(level.unlockTimeStamp, game.GetCurrentUnlockTime());
     game.UpdateCurrentUnlockTime(-11);
     Assert.True(game.IsLevelTimeUnlocked("World2_Level_01"));
-    Assert.Equal(game.GetLevel("World3_Level_01").unlockTimeStamp.ToLocalTime(), NotificationServices.scheduledLocalNotifications.Single().fireDate);
+    Assert.Empty(NotificationServices.scheduledLocalNotifications);
     Assert.True(StartGame().IsLevelTimeUnlocked("World2_Level_01"));
   }
 

@@ -39,7 +39,6 @@ public class ShopTests : GameTest
     Assert.Equal("1", bulbs.bulbInventory.text);
     Assert.Equal(Color.white, bulbs.videoButtonSprite.color);
 
-    Connected(true);
     bulbs.OnClickBuyPack3();
     Assert.True(Initiating());
     Connected(false);
@@ -70,6 +69,7 @@ public class ShopTests : GameTest
     Assert.Equal("Unlock all worlds and remove ads", unlocks.unlockAllLabel.text);
     Assert.Equal("$4.99", unlocks.unlockAllPriceLabel.text);
     Assert.Same(icon, unlocks.unlockAllIcons[1].mainTexture);
+    Connected(false);
     unlocks.OnClickRemoveAds();
     Seconds(1.1f);
     Assert.Equal(new[] { "CheckConnection" }, ActivePopups());
@@ -88,6 +88,8 @@ public class ShopTests : GameTest
     unlocks.OnClickUnlockWorld(worlds[1].gameObject);
     Assert.True(Initiating());
     Seconds(3f);
+    Unibiller.RecordPurchase("com.zalmevel.pullmytongue.world3");
+    Assert.True(worlds[0].purchaseButton.activeSelf && worlds[1].unlockedLabel.activeSelf);
 
     Unibiller.RecordPurchase("com.zalmevel.pullmytongue.unlockallworlds");
     Assert.False(unlocks.unlockAllButton.activeSelf);
@@ -110,7 +112,7 @@ public class ShopTests : GameTest
     Transform character = level.transform.FindChild("Character");
     var hats = OpenShop<Shop_Hats>(Popup_Shop.ShopState.hats);
     Assert.Equal(GameScene.HatIds, hats.hatGrid.GetComponentsInChildren<Shop_Hat>().Select(h => h.hatId));
-    Assert.True(Icon(hats, "hat_crown").selectedMark.activeSelf && Icon(hats, "hat_crown").lockedIcon.activeSelf);
+    Assert.True(Icon(hats, "hat_crown").selectedMark.activeSelf && Icon(hats, "hat_crown").lockedIcon.activeSelf && !Icon(hats, "hat_pirate").selectedMark.activeSelf);
     Assert.Equal("Complete The Garden to unlock", hats.infoText.text);
     Assert.Equal("$0.99", hats.hatPriceLabel.text);
     Assert.True(hats.buyButton.activeSelf && !hats.equipButton.activeSelf);
@@ -182,7 +184,7 @@ public class ShopTests : GameTest
     scroll.AddComponent<BoxCollider>().size = new Vector3(10, 10, 1);
     var entry = GameScene.Add<WorldInfo>(GameScene.Child(scroll, "Grid"), "World2");
     entry.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
-    entry.transform.localPosition = new Vector3(20, 0, 0);
+    entry.transform.localPosition = new Vector3(3, 0, 0);
     var root = GameScene.Child(entry.gameObject, "Root");
     var play = GameScene.Add<BoxCollider>(root, "Play");
     entry.icon = GameScene.Add<UITexture>(root, "Icon");
@@ -192,8 +194,10 @@ public class ShopTests : GameTest
     entry.worldProgress = 0.6f;
     scroll.SetActive(true);
     Host.Frames(1);
+    Assert.True(root.activeSelf && fill.fillAmount == 1f);
+    entry.transform.localPosition = new Vector3(-30, 0, 0);
+    Host.Frames(1);
     Assert.False(root.activeSelf || play.enabled);
-    Assert.Null(entry.icon.mainTexture);
 
     entry.transform.localPosition = new Vector3(3, 0, 0);
     Host.Frames(2);

@@ -21,7 +21,7 @@ public class PushManager : MonoBehaviour
 		{
 			foreach(GameManager.Level level in world.levels)
 			{
-				if(level.unlocked && level.unlockTimeStamp > DateTime.UtcNow && level.unlockTimeStamp < soonest)
+				if(level.unlocked && level.unlockTimeStamp > DateTime.UtcNow && level.unlockTimeStamp < soonest && !GameManager.Instance.IsLevelTimeUnlocked(level.levelID))
 				{
 					soonest = level.unlockTimeStamp;
 				}

@@ -7,6 +7,7 @@ public class CountUpFill : MonoBehaviour
 	
 	private UISprite sprite;
 	private float target;
+	private bool counting;
 	
 	void Awake()
 	{
@@ -16,11 +17,13 @@ public class CountUpFill : MonoBehaviour
 	public void CountUpToTarget(float fillTarget)
 	{
 		target = fillTarget;
+		counting = true;
 		sprite.fillAmount = 0;
 	}
 	
 	void Update()
 	{
-		sprite.fillAmount = Mathf.Clamp(sprite.fillAmount + Time.deltaTime / duration, 0, target);
+		if(counting)
+			sprite.fillAmount = Mathf.Clamp(sprite.fillAmount + Time.deltaTime / duration, 0, target);
 	}
 }

@@ -124,7 +124,7 @@ public class Shop_Unlocks : MonoBehaviour {
 	{
 		if(this == null) return;
 		
-		if(purchaseState == UIState.BoughtPremium || purchaseState == UIState.ActiveProduct || purchaseState == UIState.UnlockedAllWorlds)
+		if(purchaseState == UIState.BoughtPremium || purchaseState == UIState.ActiveProduct || purchaseState == UIState.UnlockedAllWorlds || purchaseState == UIState.RefreshWorldSelect)
 		{
 			SetupCategory(true);
 		}
