@@ -41,6 +41,7 @@ public class GameScene
   private static void BuildManagers(GameObject go)
   {
     var gameManager = go.AddComponent<GameManager>();
+    gameManager.showRatePopupAtLevel = new Vector2(1, 2);
     gameManager.worlds = new List<GameManager.World>
     {
       World("The Garden", 0, 4, true, new[] { 1, 2, 3 }),
@@ -101,7 +102,9 @@ public class GameScene
     {
       var popup = Child(ui, id);
       popup.AddComponent<Animator>();
-      popup.AddComponent<Popup>().popupID = id;
+      Popup component = id == "RateMyGame" ? popup.AddComponent<Popup_RateMyGame>() : id == "FreeSolution" ? popup.AddComponent<Popup_FreeSolution>() : popup.AddComponent<Popup>();
+      component.popupID = id;
+      if (component is Popup_RateMyGame rate) rate.storeURL = "market://details?id=com.zalmevel.pullmytongue";
     }
     BuildShop(Child(ui, "Shop"));
     BuildPurchasePopups(ui);

@@ -146,8 +146,11 @@ public class LevelTests : GameTest
     GameManager game = StartGame();
     PlayLevel("World_01", "World1_Level_04");
     Assert.Null(HintOffer(2));
-    Assert.Equal("FreeSolution", HintOffer(3));
-    game.freeSolutionsAccuired = 1;
+    game.currentLevelRestarts = 3;
+    UnityEngine.Object.FindObjectOfType<Popup_FreeSolution>().OnClickClaim();
+    Seconds(1.1f);
+    Assert.Empty(ActivePopups());
+    Assert.Equal(1, Unibiller.GetCurrencyBalance("solutions"));
     Assert.Equal("BuySolutionsPrompt", HintOffer(3));
     Assert.Equal("BuySolutionsPrompt", HintOffer(8));
     game.hasShownHintPrompt = 1;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DarkTonic.MasterAudio;
 using Xunit;
 
@@ -58,7 +59,14 @@ public class StartTests : GameTest
     Assert.False(game.ShouldShowRateInMainMenu());
 
     game.versionSessionCount = 3;
-    Assert.True(game.ShouldShowRateInMainMenu());
+    game.rateTime = DateTime.UtcNow.AddMinutes(-1);
+    UIManager.Instance.PushIn("MainMenu");
+    Seconds(1.1f);
+    Assert.Equal(new[] { "RateMyGame" }, ActivePopups());
+    var rate = UnityEngine.Object.FindObjectOfType<Popup_RateMyGame>();
+    rate.OnClickLater();
+    Seconds(1.1f);
+    Assert.Empty(ActivePopups());
     Assert.False(game.ShouldShowRateOnLevelComplete());
     game.rateTime = DateTime.UtcNow.AddMinutes(-1);
     Assert.True(game.ShouldShowRateOnLevelComplete());
@@ -68,7 +76,8 @@ public class StartTests : GameTest
     game.LevelCompleted(1, 10, false);
     Assert.Equal(new[] { "RateMyGame" }, ActivePopups());
 
-    game.hasRatedThisVersion = true;
+    rate.OnClickRate();
+    Assert.Equal(rate.storeURL, UnityEngine.Application.openedURLs.Single());
     Assert.False(game.ShouldShowRateInMainMenu() || game.ShouldShowRateOnLevelComplete());
     Assert.True(StartGame().hasRatedThisVersion);
   }

@@ -137,6 +137,10 @@ namespace UnityEngine
         return string.IsNullOrEmpty(path) ? Path.Combine(Path.GetTempPath(), "PullMyTongue") : path;
       }
     }
+
+    // No browser or store app here: records each URL it was asked to open.
+    public static readonly List<string> openedURLs = new List<string>();
+    public static void OpenURL(string url) { openedURLs.Add(url); }
   }
 
   public static class Resources

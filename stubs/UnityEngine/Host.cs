@@ -38,6 +38,7 @@ namespace UnityEngine
       iOS.NotificationServices.CancelAllLocalNotifications();
       Analytics.Analytics.events.Clear();
       SceneManagement.SceneManager.loadedScenes.Clear();
+      Application.openedURLs.Clear();
     }
 
     public static void RegisterResource(string path, Object asset)

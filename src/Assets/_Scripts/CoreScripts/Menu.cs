@@ -39,6 +39,10 @@ public class Menu : MonoBehaviour
       if (pushedIn)
       {
         UIManager.Instance.MenuHasMovedIn(this);
+        if (menuID == "MainMenu" && GameManager.Instance && GameManager.Instance.ShouldShowRateInMainMenu())
+        {
+          UIManager.Instance.PopIn("RateMyGame", true);
+        }
       }
       else
       {
