@@ -147,6 +147,7 @@ public class LevelTests : GameTest
     PlayLevel("World_01", "World1_Level_04");
     Assert.Null(HintOffer(2));
     game.currentLevelRestarts = 3;
+    Assert.Equal(new[] { "FreeSolution" }, ActivePopups());
     UnityEngine.Object.FindObjectOfType<Popup_FreeSolution>().OnClickClaim();
     Seconds(1.1f);
     Assert.Empty(ActivePopups());

@@ -198,6 +198,7 @@ public class ShopTests : GameTest
     entry.transform.localPosition = new Vector3(-30, 0, 0);
     Host.Frames(1);
     Assert.False(root.activeSelf || play.enabled);
+    Assert.Null(entry.icon.mainTexture);
 
     entry.transform.localPosition = new Vector3(3, 0, 0);
     Host.Frames(2);
