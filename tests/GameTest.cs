@@ -29,8 +29,8 @@ public abstract class GameTest : IDisposable
 
   protected static GameManager Game { get { return GameManager.Instance; } }
 
-  // Unity loads the first scene; each run on the same save folder is a new session.
-  protected GameManager StartGame()
+  // Unity loads the first scene; each run on the same save folder is a new session. inspector edits the scene.
+  protected GameManager StartGame(Action<GameManager> inspector = null)
   {
     Host.Reset();
     scene = GameScene.Build();
@@ -38,6 +38,7 @@ public abstract class GameTest : IDisposable
     DateTime yesterday = DateTime.Now.AddDays(-1);
     SeasonManager.Instance.seasons[0].startMonth = SeasonManager.Instance.seasons[0].endMonth = yesterday.Month;
     SeasonManager.Instance.seasons[0].startDay = SeasonManager.Instance.seasons[0].endDay = yesterday.Day;
+    if (inspector != null) inspector(Game);
     Host.Frames(1);
     return Game;
   }

@@ -55,6 +55,28 @@ public class LevelTests : GameTest
   }
 
   [Fact]
+  public void LevelsPastABonusLevelUnlockInTurnHaveIdsOfTheirWorldAndLaterBonusLevelsKeepTheirSaves()
+  {
+    Action<GameManager> inspector = g =>
+    {
+      for (int i = 0; i < 6; i++) g.worlds[0].levels.Add(new GameManager.Level { medal = new GameManager.Medal() });
+      for (int i = 0; i < 7; i++) g.worlds[1].levels.Add(new GameManager.Level { medal = new GameManager.Medal() });
+      g.worlds[1].unlocked = true;
+      g.worlds[1].levels.Add(new GameManager.Level { isBonusLevel = true, medalsNeededToUnlock = 1, medal = new GameManager.Medal() });
+    };
+    GameManager game = StartGame(inspector);
+    Assert.Equal("World1_Level_10", game.worlds[0].levels[10].levelID);
+    Assert.Equal("World2_Level_10", game.worlds[1].levels[9].levelID);
+
+    PlayLevel("World_01", "World1_Level_04");
+    game.LevelCompleted(1, 10, true);
+    Assert.True(game.IsLevelUnlocked("World1_Level_05"));
+    PlayLevel("World_02", "World2_BonusLevel_01");
+    game.LevelCompleted(3, 700, false);
+    Assert.Equal(700, StartGame(inspector).GetLevel("World2_BonusLevel_01").highScore);
+  }
+
+  [Fact]
   public void LevelsPastTheFirstWorldUnlockOnATimerThatOnlyPurchasesPass()
   {
     GameManager game = StartGame();

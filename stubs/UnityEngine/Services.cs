@@ -84,7 +84,7 @@ namespace UnityEngine.Advertisements.MiniJSON
 {
   public static class Json
   {
-    // Objects become Dictionary<string, object>, arrays List<object>, numbers double.
+    // Objects become Dictionary<string, object>, arrays List<object>, whole numbers long, other numbers double.
     public static object Deserialize(string json)
     {
       using (JsonDocument document = JsonDocument.Parse(json)) return Convert(document.RootElement);
@@ -96,7 +96,7 @@ namespace UnityEngine.Advertisements.MiniJSON
       {
         case JsonValueKind.Object: return e.EnumerateObject().ToDictionary(p => p.Name, p => Convert(p.Value));
         case JsonValueKind.Array: return e.EnumerateArray().Select(Convert).ToList();
-        case JsonValueKind.Number: return e.GetDouble();
+        case JsonValueKind.Number: return e.TryGetInt64(out long whole) ? whole : (object)e.GetDouble();
         case JsonValueKind.String: return e.GetString();
         case JsonValueKind.True: return true;
         case JsonValueKind.False: return false;

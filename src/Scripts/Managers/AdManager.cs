@@ -230,9 +230,9 @@ public class AdManager : MonoBehaviour {
 
 					foreach(string key in keyValue.Keys) {
 						if(key == "WaitTime") {
-							l.waitTime = (float)((double)keyValue[key]);
+							l.waitTime = Convert.ToSingle(keyValue[key]);
 						} else if (key == "TimeReward") {
-							l.timeReward = (float) ((double)keyValue[key]);
+							l.timeReward = Convert.ToSingle(keyValue[key]);
 						}
 					}
 

@@ -545,7 +545,7 @@ public class GameManager : MonoBehaviour
 		for(int i = 0; i < worlds.Count; i++)
 		{
 			//Generate structured IDs for worlds.
-			if(i < 10)
+			if(i < 9)
 			{
 				worlds[i].worldID = "World_0" + (i+1);
 			}
@@ -589,7 +589,7 @@ public class GameManager : MonoBehaviour
 					}
 					else if(string.IsNullOrEmpty(worlds[i].levels[j].levelID))
 					{
-						worlds[i].levels[j].levelID = "Level_" + nonBonusLevelsCount;
+						worlds[i].levels[j].levelID = "World" + (i+1) + "_Level_" + nonBonusLevelsCount;
 					}
 					
 					//Debug Auto unlocking all previous levels
@@ -621,8 +621,9 @@ public class GameManager : MonoBehaviour
 			
 			//Calculate total stars collected
 			UpdateStarsCollected(i,false);
-			UpdateMedalsCollected(); 
 		}
+		//Count medals and unlock bonus levels once every world is loaded
+		UpdateMedalsCollected(); 
 		
 		//Unlock worlds if player have enough stars
 		for(int i = 0; i < worlds.Count; i++)
@@ -715,10 +716,13 @@ public class GameManager : MonoBehaviour
 							UpdateMedalsCollected();
 						}
 						
-						//Unlock next level if not there
-						if(j < worlds[i].levels.Count-1 && !worlds[i].levels[j+1].isBonusLevel)
+						//Unlock next level if not there, past any bonus levels
+						int nextLevel = j+1;
+						while(nextLevel < worlds[i].levels.Count && worlds[i].levels[nextLevel].isBonusLevel)
+							nextLevel++;
+						if(nextLevel < worlds[i].levels.Count)
 						{
-							UnlockLevel(i,j+1);
+							UnlockLevel(i,nextLevel);
 						}
 						
 						//Analytics: track the completed level and the solutions used
