@@ -39,38 +39,37 @@ public class CenterIconAndLabel : MonoBehaviour
       iconXPos += -icon.transform.localPosition.x;
     }
 
-    float width1 = icon.localSize.x;
-    float width2 = label.localSize.x;
+    float iconWidth = icon.localSize.x;
+    float labelWidth = label.localSize.x;
 
-    width1 += (labelXPos + iconXPos) * 0.5f;
-    width2 += (labelXPos + iconXPos) * 0.5f;
+    iconWidth += (labelXPos + iconXPos) * 0.5f;
+    labelWidth += (labelXPos + iconXPos) * 0.5f;
 
     float delta = 0;
-    if (width1 > width2)
+    if (iconWidth > labelWidth)
     {
-      delta = (width1 - width2) * 0.5f;
+      delta = (iconWidth - labelWidth) * 0.5f;
     }
-    else if (width2 > width1)
+    else if (labelWidth > iconWidth)
     {
-      delta = (width2 - width1) * 0.5f;
+      delta = (labelWidth - iconWidth) * 0.5f;
     }
     else
     {
       return;
     }
 
-    Vector3 pos = new Vector3(delta, 0.0f, 0.0f);
-    Vector3 pos2 = new Vector3(delta, 0.0f, 0.0f);
+    Vector3 offset = new Vector3(delta, 0.0f, 0.0f);
 
-    if (width2 > width1)
+    if (labelWidth > iconWidth)
     {
-      label.transform.localPosition -= pos2;
-      icon.transform.localPosition -= pos;
+      label.transform.localPosition -= offset;
+      icon.transform.localPosition -= offset;
     }
     else
     {
-      label.transform.localPosition += pos2;
-      icon.transform.localPosition += pos;
+      label.transform.localPosition += offset;
+      icon.transform.localPosition += offset;
     }
   }
 }
