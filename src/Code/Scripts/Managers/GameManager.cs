@@ -582,7 +582,7 @@ public class GameManager : MonoBehaviour
 					nonBonusLevelsCount++;
 					
 					worlds[i].levels[j].levelNumber = nonBonusLevelsCount.ToString();
-					//Write out structured ids for normal levels RoadNumber_#(different levels iterate)
+					//Write out structured ids for normal levels World#_Level_#(different levels iterate)
 					if(nonBonusLevelsCount < 10 && string.IsNullOrEmpty(worlds[i].levels[j].levelID))
 					{
 						worlds[i].levels[j].levelID = "World" + (i+1) + "_Level_0" + nonBonusLevelsCount;
@@ -607,7 +607,7 @@ public class GameManager : MonoBehaviour
 					bonusLevelsCount ++;
 					
 					worlds[i].levels[j].levelNumber = bonusLevelsCount.ToString();
-					//Write out structued ids for bonus levels RoadNumber_BonusLevel_#
+					//Write out structued ids for bonus levels World#_BonusLevel_#
 					worlds[i].levels[j].levelID = "World" + (i+1) + "_BonusLevel_0" + bonusLevelsCount;					
 				}
 				
@@ -781,22 +781,22 @@ public class GameManager : MonoBehaviour
 	#region Current Level Variables gimmicks
 	public string GetCurrentLevelID()
 	{
-		string currentlevelID = string.Empty;
+		string displayID = string.Empty;
 		for(int i = 0; i < worlds.Count; i++)
 		{
 			if(currentWorldID == worlds[i].worldID)
 			{
-				currentlevelID = currentlevelID + (i+1).ToString();
+				displayID = displayID + (i+1).ToString();
 				for(int j = 0; j < worlds[i].levels.Count; j++)
 				{
 					if(currentLevelID == worlds[i].levels[j].levelID)
 					{
-						currentlevelID = currentlevelID + "-" + (j+1);
+						displayID = displayID + "-" + (j+1);
 					}
 				}
 			}
 		}
-		return currentlevelID;
+		return displayID;
 	}
 	
 	public string GetCurrentLevelName()
@@ -1340,7 +1340,7 @@ public class GameManager : MonoBehaviour
 	private void UpdateMedalsCollected()
 	{
 		//Update total medals
-		int temp = 0;
+		int totalMedalsTemp = 0;
 		for(int i = 0; i < worlds.Count; i++)
 		{
 			int worldMedalsTemp = 0;
@@ -1349,7 +1349,7 @@ public class GameManager : MonoBehaviour
 			{
 				if(worlds[i].levels[j].medalCollected)
 				{
-					temp ++;
+					totalMedalsTemp ++;
 					worldMedalsTemp ++;
 				}
 				
@@ -1364,7 +1364,7 @@ public class GameManager : MonoBehaviour
 			}
 		}
 		//Update global
-		totalMedalsCollected = temp;
+		totalMedalsCollected = totalMedalsTemp;
 		
 		//Check for unlocking a new BonusLevel
 		for(int i = 0; i < worlds.Count; i++)
@@ -1433,8 +1433,8 @@ public class GameManager : MonoBehaviour
 		if(worldIndex > 0 && !premiumPurchased && !isPaidGame && !levelWasUnlocked)
 		{
 			//Setup wait time until next level, as given by the AdManager
-			float waitSeconds = AdManager.Instance.GetWaitTime(worlds[worldIndex].worldID, worlds[worldIndex].levels[levelIndex].levelID);
-			unlockTimer = unlockTimer.AddMinutes(waitSeconds);
+			float waitMinutes = AdManager.Instance.GetWaitTime(worlds[worldIndex].worldID, worlds[worldIndex].levels[levelIndex].levelID);
+			unlockTimer = unlockTimer.AddMinutes(waitMinutes);
 			worlds[worldIndex].levels[levelIndex].unlockTimeStamp = unlockTimer;
 		}
 		
