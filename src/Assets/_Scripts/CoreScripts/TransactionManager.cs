@@ -141,8 +141,8 @@ public class TransactionManager : MonoBehaviour
   void RestoreItems()
   {
     int count = GameManager.Instance.worlds.Count;
-    bool levelDidUnlock = false;
     bool worldDidUnlock = false;
+    bool allWorldsDidUnlock = false;
 
     for (int i = 1; i < count; i++)
     {
@@ -153,7 +153,7 @@ public class TransactionManager : MonoBehaviour
         if (GameManager.Instance.worlds[i].unlocked == false)
         {
           GameManager.Instance.UnlockWorld(i, false);
-          levelDidUnlock = true;
+          worldDidUnlock = true;
         }
       }
     }
@@ -166,19 +166,19 @@ public class TransactionManager : MonoBehaviour
       }
       GameManager.Instance.allWorldUnlockPurchased = true;
       GameManager.Instance.UnlockAllWorlds();
-      worldDidUnlock = true;
+      allWorldsDidUnlock = true;
     }
 
-    CustomizationManager cusMan = CustomizationManager.Instance;
-    List<CustomizationManager.CustomizationCategory> customizationItems = cusMan.GetAllCustomizationItems();
+    CustomizationManager customizationManager = CustomizationManager.Instance;
+    List<CustomizationManager.CustomizationCategory> customizationItems = customizationManager.GetAllCustomizationItems();
 
     for (int i = 0; i < customizationItems.Count; i++)
     {
-      for (int invItems = 0; invItems < customizationItems[i].items.Count; invItems++)
+      for (int j = 0; j < customizationItems[i].items.Count; j++)
       {
-        if (Unibiller.GetPurchaseCount(uniqueID + customizationItems[i].items[invItems].itemId) >= 1)
+        if (Unibiller.GetPurchaseCount(uniqueID + customizationItems[i].items[j].itemId) >= 1)
         {
-          cusMan.UnlockItem(customizationItems[i].items[invItems].itemId, customizationItems[i].type, false);
+          customizationManager.UnlockItem(customizationItems[i].items[j].itemId, customizationItems[i].type, false);
         }
       }
     }
@@ -188,16 +188,16 @@ public class TransactionManager : MonoBehaviour
       GameManager.Instance.premiumPurchased = true;
     }
 
-    if (worldDidUnlock)
+    if (allWorldsDidUnlock)
     {
       Messenger.Broadcast<UIState>("UI Event", UIState.UnlockedAllWorlds);
     }
-    else if (levelDidUnlock)
+    else if (worldDidUnlock)
     {
       Messenger.Broadcast<UIState>("UI Event", UIState.RefreshWorldSelect);
     }
 
-    if (levelDidUnlock || worldDidUnlock || GameManager.Instance.premiumPurchased)
+    if (worldDidUnlock || allWorldsDidUnlock || GameManager.Instance.premiumPurchased)
     {
       GameManager.Instance.payingUser = true;
     }
@@ -353,7 +353,7 @@ public class TransactionManager : MonoBehaviour
       if (nextPopup != null)
       {
         activePopup = nextPopup;
-        activePopup.root.gameObject.SetActive(true);
+        activePopup.root.SetActive(true);
         activePopup.animator.SetBool("active", true);
         nextPopup = null;
       }
