@@ -215,8 +215,8 @@ public class Shop_Hats : MonoBehaviour
 			}
 			else
 			{
-				string worldID = Language.Get(GameManager.Instance.GetWorld(item.unlockId).worldID.ToUpper());
-				info = Language.Get("POPUP_SHOP_HAT_DOTOUNLOCK").Replace("<WORLD>", worldID);			
+				string worldName = Language.Get(GameManager.Instance.GetWorld(item.unlockId).worldID.ToUpper());
+				info = Language.Get("POPUP_SHOP_HAT_DOTOUNLOCK").Replace("<WORLD>", worldName);			
 			}
 		}
 		else

@@ -35,13 +35,13 @@ public class Shop_Lightbulbs : MonoBehaviour
 		
 		for(int i=0; i<solutionPacks.Count; ++i)
 		{
-			string uniqueID = TransactionManager.Instance.uniqueID + "solution" + (i+1);
-			string priceLabel = Unibiller.GetPurchasableItemById(uniqueID).localizedPriceString;
+			string itemID = TransactionManager.Instance.uniqueID + "solution" + (i+1);
+			string priceLabel = Unibiller.GetPurchasableItemById(itemID).localizedPriceString;
 
-			solutionPacks[i].itemID = uniqueID;
+			solutionPacks[i].itemID = itemID;
 			
 			VirtualCurrency solutionCurrency = Unibiller.biller.InventoryDatabase.getCurrency("solutions");
-			decimal amount = solutionCurrency.mappings[uniqueID];
+			decimal amount = solutionCurrency.mappings[itemID];
 			for(int j=0; j<solutionPacks[i].amountLabel.Count; j++)
 			{
 				solutionPacks[i].amountLabel[j].text = string.Empty + amount;

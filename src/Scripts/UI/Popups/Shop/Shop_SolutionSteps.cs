@@ -207,7 +207,7 @@ public class Shop_SolutionSteps : MonoBehaviour
 		}
 		else if(type == 2)
 		{
-			SolutionManager.Instance.DrawSolutionCheck(Mathf.CeilToInt((float)steps*0.5f), false);
+			SolutionManager.Instance.DrawSolutionCheck(Mathf.CeilToInt(steps*0.5f), false);
 		}
 		else if(type == 3)
 		{

@@ -78,8 +78,7 @@ public class Shop_Unlocks : MonoBehaviour {
 	{
 		if(GameManager.Instance.isConnectionVerified())
 		{
-			string uniqueID = TransactionManager.Instance.uniqueID + "unlockallworlds";
-			TransactionManager.Instance.InitiatePurchase(uniqueID);
+			TransactionManager.Instance.InitiatePurchase(TransactionManager.Instance.uniqueID + "unlockallworlds");
 		}
 		else
 		{
@@ -96,8 +95,7 @@ public class Shop_Unlocks : MonoBehaviour {
 			{
 				if(worldInstances[i].gameObject == buttonRoot)
 				{
-					string uniqueID = TransactionManager.Instance.uniqueID + "world" + (i+2);
-					TransactionManager.Instance.InitiatePurchase(uniqueID);
+					TransactionManager.Instance.InitiatePurchase(TransactionManager.Instance.uniqueID + "world" + (i+2));
 				}
 			}
 		}
@@ -111,8 +109,7 @@ public class Shop_Unlocks : MonoBehaviour {
 	{
 		if(GameManager.Instance.isConnectionVerified())
 		{
-			string uniqueID = TransactionManager.Instance.uniqueID + "premium";
-			TransactionManager.Instance.InitiatePurchase(uniqueID);
+			TransactionManager.Instance.InitiatePurchase(TransactionManager.Instance.uniqueID + "premium");
 		}
 		else
 		{
@@ -134,12 +131,12 @@ public class Shop_Unlocks : MonoBehaviour {
 	{
 		if(GameManager.Instance && TransactionManager.Instance)
 		{
-			bool noAds = !GameManager.Instance.premiumPurchased;
+			bool showsAds = !GameManager.Instance.premiumPurchased;
 			bool unlockedAll = TransactionManager.Instance.HasPurchasedItem("unlockallworlds");
 			
 			unlockAll.SetActive(true); // always
-			removeAds.SetActive(noAds);
-			unlockWorlds.SetActive(!noAds);		
+			removeAds.SetActive(showsAds);
+			unlockWorlds.SetActive(!showsAds);		
 						
 			if(!refresh)
 			{
@@ -149,7 +146,7 @@ public class Shop_Unlocks : MonoBehaviour {
 				}
 			}
 
-			unlockAllAdIcon.enabled = noAds;
+			unlockAllAdIcon.enabled = showsAds;
 			
 			string priceLabel = Unibiller.GetPurchasableItemById(TransactionManager.Instance.uniqueID + "unlockallworlds").localizedPriceString;
 			if(!string.IsNullOrEmpty(priceLabel))
@@ -159,7 +156,7 @@ public class Shop_Unlocks : MonoBehaviour {
 
 			unlockAllButton.SetActive(!unlockedAll);
 			
-			if(noAds)
+			if(showsAds)
 			{
 				Texture iconTexture = Resources.Load<Texture2D>("Textures/icon_removeads");
 				unlockAllAdIcon.mainTexture = iconTexture;
@@ -183,7 +180,7 @@ public class Shop_Unlocks : MonoBehaviour {
 					
 					for(int i=1; i<worlds.Count; ++i)
 					{
-						Shop_Unlocks_World tempWorldUnlock = (Shop_Unlocks_World)Instantiate(unlockWorldsTemplate);
+						Shop_Unlocks_World tempWorldUnlock = Instantiate(unlockWorldsTemplate);
 						tempWorldUnlock.transform.parent = unlockWorldsGrid.transform;
 						tempWorldUnlock.transform.localScale = unlockWorldsTemplate.transform.localScale;
 						
