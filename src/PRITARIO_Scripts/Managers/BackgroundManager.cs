@@ -55,8 +55,7 @@ public class BackgroundManager : MonoBehaviour {
 
 	#region Private Methods
 	Vector3 GetPos(Vector3 position) {
-		Vector3 returnVector = new Vector3(position.x, position.y, backgroundCamera.transform.position.z);
-		return returnVector;
+		return new Vector3(position.x, position.y, backgroundCamera.position.z);
 	}
 
 	string GetTargetName (Vector3 targetPosition) {
@@ -139,12 +138,12 @@ public class BackgroundManager : MonoBehaviour {
 			GameManager.Instance.backgroundManager = this;
 		}
 
-		Transform[] aT = positionRoot.GetComponentsInChildren<Transform>();
-		for(int i = 0; i < aT.Length; i++) {
-			if (aT[i] != positionRoot) {
+		Transform[] positionTransforms = positionRoot.GetComponentsInChildren<Transform>();
+		for(int i = 0; i < positionTransforms.Length; i++) {
+			if (positionTransforms[i] != positionRoot) {
 				BackgroundPosition b = new BackgroundPosition();
-				b.name = aT[i].name;
-				b.transform = aT[i];
+				b.name = positionTransforms[i].name;
+				b.transform = positionTransforms[i];
 				backgroundPositions.Add (b);
 			}
 		}

@@ -240,7 +240,7 @@ public class AdManager : MonoBehaviour {
 
 				}
 
-				if (!String.IsNullOrEmpty(w.worldId) && worldCount < worldTimes.Count && (worldTimes[worldCount]) != null) {
+				if (!String.IsNullOrEmpty(w.worldId) && worldCount < worldTimes.Count && worldTimes[worldCount] != null) {
 					worldTimes.RemoveAt(worldCount);
 					worldTimes.Insert(worldCount, w);
 				} else {
